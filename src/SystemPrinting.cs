@@ -42,6 +42,8 @@ namespace SystemPrinting
             doc.PrintPage += new PrintPageEventHandler((s, e) =>
             {
                 RectangleF area = e.PageSettings.PrintableArea;
+                // Mono never fills PrintableArea, so the page bounds stand in for it there.
+                if (area.IsEmpty) area = e.PageBounds;
                 // Pixel size is scaled by the image DPI relative to 96. For example, 1500 pixels
                 // at 300 DPI gives 480.
                 float width = img.Width * 96 / img.HorizontalResolution;
@@ -59,7 +61,7 @@ namespace SystemPrinting
 
                 // Each page copies the source rows starting at pageCounter * pixelsPerPage. The
                 // strip height is scaled by xScale so its proportions match the narrowed width.
-                e.Graphics.DrawImage(img, new Rectangle(0, 0, (int)Math.Min(width, area.Width), (int)(pixelsPerPage * xScale)), 0, pageCounter * pixelsPerPage, img.Width, pixelsPerPage, GraphicsUnit.Pixel);
+                e.Graphics.DrawImage(img, new Rectangle(0, 0, (int)Math.Min(width, area.Width), (int)(height * xScale)), 0, pageCounter * pixelsPerPage, img.Width, pixelsPerPage, GraphicsUnit.Pixel);
 
                 // pageCounter is pre-incremented, so this checks whether the next strip still
                 // starts inside the image. For a 4000-pixel-high image the checks are 1500, 3000
