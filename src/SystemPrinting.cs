@@ -23,8 +23,10 @@ namespace SystemPrinting
 
             // The dithering filter expects 8-bit grayscale input, so the conversion has to come
             // first.
-            img = new Grayscale(0.2125, 0.7154, 0.0721).Apply(img);
-            img = new BurkesDithering().Apply(img);
+            Bitmap gray = new Grayscale(0.2125, 0.7154, 0.0721).Apply(img);
+            img.Dispose();
+            img = new BurkesDithering().Apply(gray);
+            gray.Dispose();
 
             PrintDocument doc = new PrintDocument()
             {
@@ -78,6 +80,7 @@ namespace SystemPrinting
                 Console.Error.WriteLine(ex.ToString());
                 retValue = -1;
             }
+            finally { doc.Dispose(); img.Dispose(); }
             return retValue;
         }
     }
