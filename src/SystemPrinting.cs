@@ -41,7 +41,7 @@ namespace SystemPrinting
             // The handler captures this counter, so it keeps its value across PrintPage calls.
             int pageCounter = 0;
 
-            doc.PrintPage += new PrintPageEventHandler((s, e) =>
+            doc.PrintPage += (s, e) =>
             {
                 RectangleF area = e.PageSettings.PrintableArea;
                 // Mono never fills PrintableArea, so the page bounds stand in for it there.
@@ -72,7 +72,7 @@ namespace SystemPrinting
                 {
                     e.HasMorePages = true;
                 }
-            });
+            };
             int retValue = -1;
             try { doc.Print(); retValue = 0; }
             catch (Exception ex)
